@@ -203,7 +203,7 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            return new AssetBundle { _lines = File.ReadAllLines(path), name = Path.GetFileName(path) };
+            return new AssetBundle { _lines = File.ReadAllLines(path) };
         }
 
         /// <summary>

@@ -10,7 +10,8 @@ namespace WeatherModule.Tests
         [Fact]
         public void Time_IsClamped_DayToTheMonthLength_AndTimeMultiplyZeroFreezes()
         {
-            var controller = LoadController();
+            var wrapper = Load(DynamicSky());
+            var controller = factory.GetControler(wrapper);
 
             controller.year = 30000;
             controller.month = 13;
@@ -32,6 +33,7 @@ namespace WeatherModule.Tests
             Assert.Equal(2000, controller.timeMultiply);
             controller.timeMultiply = 0;
             Assert.Equal(0, controller.timeMultiply);
+            Assert.False(wrapper.GetComponentInChildren<TenkokuModule>().autoTime);
             Assert.Throws<ArgumentOutOfRangeException>(() => controller.GetMonthLength(20001, 1));
             Assert.Throws<ArgumentOutOfRangeException>(() => controller.GetMonthLength(2000, 0));
             Assert.Equal(30, controller.GetMonthLength(-20000, 4));
@@ -101,25 +103,31 @@ namespace WeatherModule.Tests
         }
 
         [Fact]
-        public void TweenUpdateData_BlendsTime_ANewTweenBreaksIt_AndNoTimeAppliesBAtOnce()
+        public void TweenUpdateData_BlendsTimeByItsType_ANewTweenBreaksIt_AndNoTimeAppliesBAtOnce()
         {
             var controller = LoadController();
             var a = new TenkokuPresentationData { year = 2023, month = 12, day = 31, hour = 23 };
             var b = new TenkokuPresentationData { year = 2024, month = 1, day = 1, hour = 1 };
-            bool firstDone = false;
+            bool done = false;
 
-            controller.TweenUpdateData(a, b, 1, TimeLerpType.Normal, () => firstDone = true);
+            controller.TweenUpdateData(a, b, 1, TimeLerpType.Normal, () => done = true);
             Time.RunFrame(0.5f);
             Assert.Equal((2024, 1, 1, 0), (controller.year, controller.month, controller.day, controller.hour));
+            Time.RunFrame(0.5f);
+            Assert.Equal((2024, 1), (controller.year, controller.hour));
+            Assert.True(done);
 
+            done = false;
+            controller.TweenUpdateData(a, b, 1, TimeLerpType.PreSpan, () => done = true);
+            Time.RunFrame(0.5f);
+            Assert.Equal((2023, 12), (controller.year, controller.hour));
             controller.TweenUpdateWeatherData(new WeatherPresentationData(), new WeatherPresentationData { snow = 1 }, 1);
             Time.RunFrame(1);
-            Assert.False(firstDone);
-            Assert.Equal((0, 1f), (controller.hour, controller.snow));
+            Assert.False(done);
+            Assert.Equal((12, 1f), (controller.hour, controller.snow));
 
-            bool secondDone = false;
-            controller.TweenUpdateData(a, b, 0, TimeLerpType.PreSpan, () => secondDone = true);
-            Assert.True(secondDone);
+            controller.TweenUpdateData(a, b, 0, TimeLerpType.PreSpan, () => done = true);
+            Assert.True(done);
             Assert.Equal(1, controller.hour);
         }
     }

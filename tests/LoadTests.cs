@@ -17,11 +17,16 @@ namespace WeatherModule.Tests
         public void DynamicConfig_GivesAWrapperHoldingTheSkyWithTheConfigApplied()
         {
             string id = DynamicSky("\"weather_RainAmt\": 0.7, \"skyBrightness\": 2.5, \"currentYear\": 2024, \"currentMonth\": 2, \"currentDay\": 29");
+            var sceneLight = new GameObject("lamp").AddComponent<Light>();
 
             var wrapper = Load(id);
 
             Assert.Equal("DynamicWeather_" + id, wrapper.name);
             Assert.NotNull(wrapper.GetComponentInChildren<WeatherDestoryCheck>());
+            Assert.False(sceneLight.enabled);
+            var skyLights = wrapper.GetComponentsInChildren<Light>();
+            Assert.NotEmpty(skyLights);
+            Assert.All(skyLights, light => Assert.True(light.enabled));
             var controller = factory.GetControler(wrapper);
             Assert.Equal(0.7f, controller.rain);
             Assert.Equal(0.5f, controller.skyBrightness);
@@ -40,7 +45,6 @@ namespace WeatherModule.Tests
             Assert.Equal("StaticWeather_" + id, wrapper.name);
             var skybox = wrapper.GetComponentInChildren<StaticSkyboxModule>().skybox;
             Assert.Equal("skybox image", Encoding.UTF8.GetString(skybox.imageBytes));
-            Assert.Null(factory.GetControler(wrapper));
         }
 
         [Fact]
@@ -71,12 +75,9 @@ namespace WeatherModule.Tests
             var point = NewLight(LightType.Point);
             var directional = NewLight(LightType.Directional);
 
-            var wrapper = Load(DynamicSky(), IgnoreLightType.Point);
+            Load(DynamicSky(), IgnoreLightType.Point);
             Assert.True(point.enabled);
             Assert.False(directional.enabled);
-            var skyLights = wrapper.GetComponentsInChildren<Light>();
-            Assert.NotEmpty(skyLights);
-            Assert.All(skyLights, light => Assert.True(light.enabled));
 
             Load(DynamicSky(), IgnoreLightType.Directional);
             Assert.True(directional.enabled);

@@ -16,8 +16,14 @@ namespace WeatherModule.Tests
     /// </summary>
     public abstract class WeatherTest
     {
-        static readonly string CacheFolder = Path.Combine(AppContext.BaseDirectory, "test-cache", Guid.NewGuid().ToString("N"));
+        static readonly string CacheFolder = Path.Combine(AppContext.BaseDirectory, "test-cache");
         protected readonly WeatherFactory factory = WeatherFactory.Instance;
+
+        static WeatherTest()
+        {
+            if (Directory.Exists(CacheFolder))
+                Directory.Delete(CacheFolder, true);
+        }
 
         protected WeatherTest()
         {
