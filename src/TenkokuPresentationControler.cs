@@ -521,6 +521,9 @@ namespace WeatherModule
             if (b == null)
                 throw new ArgumentNullException("b");
 
+            if (_tweenTask != null)
+                _tweenTask.Break();
+
             // A zero or negative time applies b at once and calls onComplete synchronously.
             if (time <= 0)
             {
@@ -533,9 +536,6 @@ namespace WeatherModule
             // Clones the inputs so that caller edits during the tween do not affect it.
             a = a.Clone();
             b = b.Clone();
-
-            if (_tweenTask != null)
-                _tweenTask.Break();
 
             float elapsed = 0;
             // One buffer is reused on every frame to avoid allocating per frame.
@@ -571,6 +571,9 @@ namespace WeatherModule
             if (b == null)
                 throw new ArgumentNullException("b");
 
+            if (_tweenTask != null)
+                _tweenTask.Break();
+
             // A zero or negative time applies b at once and calls onComplete synchronously.
             if (time <= 0)
             {
@@ -583,9 +586,6 @@ namespace WeatherModule
             // Clones the inputs so that caller edits during the tween do not affect it.
             a = a.Clone();
             b = b.Clone();
-
-            if (_tweenTask != null)
-                _tweenTask.Break();
 
             float elapsed = 0;
             WeatherPresentationData lerpData = new WeatherPresentationData();

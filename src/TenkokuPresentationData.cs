@@ -377,9 +377,9 @@ namespace WeatherModule
             desc._lightning = Mathf.Lerp(a._lightning, b._lightning, t);
             desc._rainbow = Mathf.Lerp(a._rainbow, b._rainbow, t);
             desc._windStrength = Mathf.Lerp(a._windStrength, b._windStrength, t);
-            // Plain linear blend, so going from 350 to 10 passes through 180 rather than through
-            // 0.
-            desc._windDirection = Mathf.Lerp(a._windDirection, b._windDirection, t);
+            // Blend along the short arc, so going from 350 to 10 passes through 0 rather than
+            // through 180.
+            desc._windDirection = Mathf.Repeat(Mathf.LerpAngle(a._windDirection, b._windDirection, t), 360);
             desc._fog = Mathf.Lerp(a._fog, b._fog, t);
         }
     }

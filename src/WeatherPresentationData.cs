@@ -162,9 +162,9 @@ namespace WeatherModule
             desc._lightning = Mathf.Lerp(a._lightning, b._lightning, t);
             desc._rainbow = Mathf.Lerp(a._rainbow, b._rainbow, t);
             desc._windStrength = Mathf.Lerp(a._windStrength, b._windStrength, t);
-            // Direction is blended as a plain number, so 350 to 10 at t = 0.5 gives 180 rather
-            // than passing through 0.
-            desc._windDirection = Mathf.Lerp(a._windDirection, b._windDirection, t);
+            // Direction is blended along the short arc, so 350 to 10 at t = 0.5 gives 0 rather
+            // than 180.
+            desc._windDirection = Mathf.Repeat(Mathf.LerpAngle(a._windDirection, b._windDirection, t), 360);
             // Color.Lerp also clamps t and blends each channel, including alpha.
             desc._fogColor = Color.Lerp(a._fogColor, b._fogColor, t);
             desc._fog = Mathf.Lerp(a._fog, b._fog, t);

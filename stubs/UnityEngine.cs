@@ -292,6 +292,25 @@ namespace UnityEngine
             return a + (b - a) * Clamp01(t);
         }
 
+        /// <summary>
+        /// Wraps t into 0..length.
+        /// </summary>
+        public static float Repeat(float t, float length)
+        {
+            return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
+        }
+
+        /// <summary>
+        /// Blends two angles in degrees along the shorter arc.
+        /// </summary>
+        public static float LerpAngle(float a, float b, float t)
+        {
+            float delta = Repeat(b - a, 360f);
+            if (delta > 180f)
+                delta -= 360f;
+            return a + delta * Clamp01(t);
+        }
+
         public static int FloorToInt(float f)
         {
             return (int)Math.Floor(f);

@@ -100,6 +100,11 @@ namespace WeatherModule.Tests
             Time.RunFrame(0.75f);
             Assert.Equal((1f, 0.5f), (controller.rain, controller.fog));
             Assert.True(done);
+
+            controller.TweenUpdateWeatherData(new WeatherPresentationData(), new WeatherPresentationData { rain = 1 }, 1);
+            controller.TweenUpdateWeatherData(new WeatherPresentationData(), new WeatherPresentationData { rain = 0.5f }, 0);
+            Time.RunFrame(1);
+            Assert.Equal(0.5f, controller.rain);
         }
 
         [Fact]
@@ -126,8 +131,10 @@ namespace WeatherModule.Tests
             Assert.False(done);
             Assert.Equal((12, 1f), (controller.hour, controller.snow));
 
+            controller.TweenUpdateData(b, a, 1);
             controller.TweenUpdateData(a, b, 0, TimeLerpType.PreSpan, () => done = true);
             Assert.True(done);
+            Time.RunFrame(1);
             Assert.Equal(1, controller.hour);
         }
     }
