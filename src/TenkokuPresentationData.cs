@@ -1,4 +1,3 @@
-using nd.Weather.Tenkoku;
 using System;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
-using Newtonsoft.Json;
 using nd.Weather.Common;
 using nd.Weather.Tenkoku;
 using System;
 using nd.Weather.StaticSkybox;
-using UnityEngine;
 
 namespace WeatherModule
 {
