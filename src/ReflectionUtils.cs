@@ -13,13 +13,13 @@ namespace WeatherModule
         /// </summary>
         public static void DuckCopy(object src, object desc)
         {
-            var pList = src.GetType().GetProperties();
-            foreach (var pro1 in pList)
+            var srcProperties = src.GetType().GetProperties();
+            foreach (var srcProperty in srcProperties)
             {
-                var pro2 = desc.GetType().GetProperty(pro1.Name);
-                if (pro2 != null)
+                var descProperty = desc.GetType().GetProperty(srcProperty.Name);
+                if (descProperty != null)
                 {
-                    pro2.SetValue(desc, pro1.GetValue(src, EmptyObjects), EmptyObjects);
+                    descProperty.SetValue(desc, srcProperty.GetValue(src, EmptyObjects), EmptyObjects);
                 }
             }
         }
