@@ -134,8 +134,7 @@ namespace WeatherModule
                             }
 
                             _control = result.Object as WeatherSystemControl;
-                            GameObject moduleGo = _control.tenkokuModule.gameObject;
-                            _moduleGo = moduleGo;
+                            _moduleGo = _control.tenkokuModule.gameObject;
                             // The sky module's own lights are handed to LightControl before
                             // LightHide runs below, so hiding targets the scene lights rather than
                             // these.
@@ -269,8 +268,7 @@ namespace WeatherModule
                             }
 
                             _control = result.Object as WeatherSystemControl;
-                            GameObject moduleGo = _control.tenkokuModule.gameObject;
-                            _moduleGo = moduleGo;
+                            _moduleGo = _control.tenkokuModule.gameObject;
                             Light[] lights = _moduleGo.GetComponentsInChildren<Light>();
                             LightControl.Instance.SetWeatherLights(lights);
                             if (null != _lastDestoryCheck)
