@@ -540,27 +540,25 @@ namespace WeatherModule
             float elapsed = 0;
             // One buffer is reused on every frame to avoid allocating per frame.
             TenkokuPresentationData lerpData = new TenkokuPresentationData();
-            {
-                // Applies a at once so the first frame starts from the given state rather than the
-                // current one.
-                UpdateData(a);
-                _tweenTask = CoroutineHelper.Instance.Repeate(() => {
-                    elapsed += Time.deltaTime;
-                    // The last step snaps to b exactly instead of a lerp near 1, then clears the
-                    // task before onComplete so a new tween can start from inside it.
-                    if (elapsed >= time)
-                    {
-                        UpdateData(b);
-                        _tweenTask = null;
-                        if (onComplete != null)
-                            onComplete();
-                        return true;
-                    }
-                    TenkokuPresentationData.LerpTo(a, b, elapsed / time, lerpData, timeLerpType);
-                    UpdateData(lerpData);
-                    return false;
-                }, 0);
-            }
+            // Applies a at once so the first frame starts from the given state rather than the
+            // current one.
+            UpdateData(a);
+            _tweenTask = CoroutineHelper.Instance.Repeate(() => {
+                elapsed += Time.deltaTime;
+                // The last step snaps to b exactly instead of a lerp near 1, then clears the
+                // task before onComplete so a new tween can start from inside it.
+                if (elapsed >= time)
+                {
+                    UpdateData(b);
+                    _tweenTask = null;
+                    if (onComplete != null)
+                        onComplete();
+                    return true;
+                }
+                TenkokuPresentationData.LerpTo(a, b, elapsed / time, lerpData, timeLerpType);
+                UpdateData(lerpData);
+                return false;
+            }, 0);
         }
 
         public void TweenUpdateWeatherData(WeatherPresentationData a, WeatherPresentationData b, float time, Action onComplete = null)
@@ -589,25 +587,23 @@ namespace WeatherModule
 
             float elapsed = 0;
             WeatherPresentationData lerpData = new WeatherPresentationData();
-            {
-                // Applies a at once, then lerps each frame; the last step snaps to b before
-                // onComplete.
-                UpdateWeatherData(a);
-                _tweenTask = CoroutineHelper.Instance.Repeate(() => {
-                    elapsed += Time.deltaTime;
-                    if (elapsed >= time)
-                    {
-                        UpdateWeatherData(b);
-                        _tweenTask = null;
-                        if (onComplete != null)
-                            onComplete();
-                        return true;
-                    }
-                    WeatherPresentationData.LerpTo(a, b, elapsed / time, lerpData);
-                    UpdateWeatherData(lerpData);
-                    return false;
-                }, 0);
-            }
+            // Applies a at once, then lerps each frame; the last step snaps to b before
+            // onComplete.
+            UpdateWeatherData(a);
+            _tweenTask = CoroutineHelper.Instance.Repeate(() => {
+                elapsed += Time.deltaTime;
+                if (elapsed >= time)
+                {
+                    UpdateWeatherData(b);
+                    _tweenTask = null;
+                    if (onComplete != null)
+                        onComplete();
+                    return true;
+                }
+                WeatherPresentationData.LerpTo(a, b, elapsed / time, lerpData);
+                UpdateWeatherData(lerpData);
+                return false;
+            }, 0);
         }
     }
 }
