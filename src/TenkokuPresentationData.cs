@@ -290,7 +290,7 @@ namespace WeatherModule
 
                 _skyDensity = this._skyDensity,
                 _cumulus = this._cumulus,
-                _overcast = overcast,
+                _overcast = this._overcast,
                 _rain = this._rain,
                 _snow = this._snow,
                 _lightning = this._lightning,

@@ -112,7 +112,7 @@ namespace WeatherModule
                 _nightBrightness = _nightBrightness,
                 _skyDensity = _skyDensity,
                 _cumulus = _cumulus,
-                _overcast = overcast,
+                _overcast = _overcast,
                 _rain = _rain,
                 _snow = _snow,
                 _lightning = _lightning,
